@@ -42,7 +42,7 @@ namespace CameraInterface
             stableWait = new Semaphore(0, 1);
             try
             {
-                string[] files = Directory.GetFiles(".\\");
+                string[] files = Directory.GetFiles(".");
                 for (int i = 0; i < files.Length; i++)
                 {
                     if (Path.GetFileNameWithoutExtension(files[i]) == "tag")
@@ -388,6 +388,10 @@ namespace CameraInterface
             try
             {
                 SendCommand(new List<string>() { "framecapture live" }, null, 15000);
+                while (serialPortComs.IsBusy)
+                {
+                    Application.DoEvents();
+                }
             }
             catch (Exception){}
 
@@ -485,7 +489,7 @@ namespace CameraInterface
         private void UsbInit()
         {
             returnedFrame = new byte[640 * 480 * 3];
-            grabExe = startingDirName + "\\GrabSingleFrame.exe";
+            grabExe = Path.Combine(startingDirName, "GrabSingleFrame.exe");
             grabFile = Path.GetTempFileName();
         }
 
@@ -766,7 +770,7 @@ namespace CameraInterface
             Bitmap bmp = new Bitmap(w, h, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
             System.Drawing.Imaging.BitmapData bmpdata =
                 bmp.LockBits(new Rectangle(0, 0, w, h),
-                System.Drawing.Imaging.ImageLockMode.ReadOnly, bmp.PixelFormat);
+                System.Drawing.Imaging.ImageLockMode.WriteOnly, bmp.PixelFormat);
 
             // for each pixel...
             for (int y = 0; y < bmpdata.Height; y++)
