@@ -1,0 +1,190 @@
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace CameraTests
+{
+    // Each test starts the camera unit stand-in holding pictures made here, then the real form, as a user starts them.
+    public class CameraInterfaceTests : IDisposable
+    {
+        static readonly string stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs"));
+        readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+        readonly byte[] live = Picture(1), first = Picture(2), second = Picture(3);
+        // Mono's WinForms hands the workers' events to the first thread that made a control: one thread for all forms.
+        static readonly Control ui = StartUiThread();
+        Process unit;
+        CameraInterface.CameraInterface form;
+
+        static byte[] Picture(int seed)
+        {
+            byte[] picture = new byte[640 * 480 * 3];
+            new Random(seed).NextBytes(picture);
+            return picture;
+        }
+
+        static Control StartUiThread()
+        {
+            Control control = null;
+            ManualResetEvent ready = new ManualResetEvent(false);
+            Thread thread = new Thread(() =>
+            {
+                control = new Control();
+                control.CreateControl();
+                ready.Set();
+                Application.Run();
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.WaitOne();
+            return control;
+        }
+
+        void Start(params byte[][] stored)
+        {
+            Environment.SetEnvironmentVariable("CAMERA_UNIT_MEMORY", Path.Combine(folder, "unit.mem"));
+            string[] files = new[] { live }.Concat(stored).Select((picture, i) =>
+            {
+                string file = Path.Combine(folder, i + ".raw");
+                File.WriteAllBytes(file, picture);
+                return file;
+            }).ToArray();
+            unit = Process.Start(new ProcessStartInfo(Path.Combine(stubs, "camera-unit.sh"), string.Join(" ", files)) { UseShellExecute = false });
+            Wait(() => File.Exists("/dev/ttyACM0"));
+
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            ui.Invoke((Action)(() =>
+            {
+                form = new CameraInterface.CameraInterface();
+                form.Show();
+            }));
+        }
+
+        public void Dispose()
+        {
+            if (form != null)
+            {
+                OnForm(() => ((BackgroundWorker)Field("serialPortMonitor")).CancelAsync());
+                Thread.Sleep(500);
+                OnForm(() => form.Close());
+            }
+            if (unit != null)
+            {
+                Process.Start("kill", unit.Id.ToString()).WaitForExit();
+                Wait(() => !File.Exists("/dev/ttyACM0"));
+            }
+        }
+
+        static void Wait(Func<bool> done)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(30), "timed out");
+                Thread.Sleep(100);
+            }
+        }
+
+        T OnForm<T>(Func<T> read)
+        {
+            return (T)form.Invoke(read);
+        }
+
+        void OnForm(Action act)
+        {
+            form.Invoke(act);
+        }
+
+        object Field(string name)
+        {
+            return typeof(CameraInterface.CameraInterface).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        bool Idle
+        {
+            get { return OnForm(() => ((GroupBox)Field("imageOptions")).Enabled); }
+        }
+
+        string Counts
+        {
+            get { return OnForm(() => ((Label)Field("imageNum")).Text + " / " + ((Label)Field("maxImages")).Text); }
+        }
+
+        void Click(string button)
+        {
+            OnForm(() => ((Button)Field(button)).PerformClick());
+            Wait(() => Idle);
+        }
+
+        void WaitForImages(int count)
+        {
+            Wait(() => Idle && Counts == "1 / " + count);
+        }
+
+        void AssertShows(byte[] picture)
+        {
+            Assert.Equal(picture, (byte[])Field("returnedFrame"));
+            Bitmap drawn = OnForm(() => (Bitmap)((Bitmap)Field("bmpToDraw")).Clone());
+            for (int y = 0; y < 480; y += 37)
+            {
+                for (int x = 0; x < 640; x += 41)
+                {
+                    int i = 3 * (640 * y + x);
+                    Assert.Equal(Color.FromArgb(picture[i], picture[i + 1], picture[i + 2]).ToArgb(), drawn.GetPixel(x, y).ToArgb());
+                }
+            }
+        }
+
+        [Fact]
+        public void ConnectsListsTheImagesAndShowsTheFirst()
+        {
+            Start(first, second);
+            WaitForImages(2);
+            Assert.EndsWith(" - /dev/ttyACM0", OnForm(() => form.Text));
+            AssertShows(first);
+        }
+
+        [Fact]
+        public void NextAndPrevWrapAtBothEnds()
+        {
+            Start(first, second);
+            WaitForImages(2);
+            Click("next");
+            Assert.Equal("2 / 2", Counts);
+            AssertShows(second);
+            Click("next");
+            Assert.Equal("1 / 2", Counts);
+            AssertShows(first);
+            Click("prev");
+            Assert.Equal("2 / 2", Counts);
+            AssertShows(second);
+        }
+
+        [Fact]
+        public void ResetRereadsTheUnit()
+        {
+            Start(first, second);
+            WaitForImages(2);
+            Click("next");
+            OnForm(() => ((ToolStripMenuItem)Field("resetToolStripMenuItem")).PerformClick());
+            Assert.Equal("0 / 0", Counts);
+            WaitForImages(2);
+            AssertShows(first);
+        }
+
+        [Fact]
+        public void AUnitWithNoImagesLeavesTheOptionsOff()
+        {
+            Start();
+            Wait(() => Counts == "0 / 0");
+            Assert.False(Idle);
+        }
+    }
+}
