@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -117,29 +118,65 @@ namespace CameraTests
             get { return OnForm(() => ((Label)Field("imageNum")).Text + " / " + ((Label)Field("maxImages")).Text); }
         }
 
+        // Clicks as the user does, and waits until the form is idle or shows a dialog, which Press answers.
         void Click(string button)
         {
-            OnForm(() => ((Button)Field(button)).PerformClick());
-            Wait(() => Idle);
+            form.BeginInvoke((Action)(() => ((Button)Field(button)).PerformClick()));
+            Wait(() => OnForm(() => Idle || Application.OpenForms.Count > 1));
+        }
+
+        Form Dialog(string caption)
+        {
+            Form dialog = null;
+            Wait(() => (dialog = OnForm(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form && f.Text == caption))) != null);
+            return dialog;
+        }
+
+        void Press(string caption, string button)
+        {
+            Form dialog = Dialog(caption);
+            OnForm(() => dialog.Controls.OfType<Button>().Single(b => b.Text == button).PerformClick());
         }
 
         void WaitForImages(int count)
         {
-            Wait(() => Idle && Counts == "1 / " + count);
+            Wait(() => OnForm(() => Idle && Counts == "1 / " + count));
         }
 
-        void AssertShows(byte[] picture)
+        static void AssertPixels(byte[] picture, Bitmap bitmap)
         {
-            Assert.Equal(picture, (byte[])Field("returnedFrame"));
-            Bitmap drawn = OnForm(() => (Bitmap)((Bitmap)Field("bmpToDraw")).Clone());
+            Assert.Equal(new Size(640, 480), bitmap.Size);
             for (int y = 0; y < 480; y += 37)
             {
                 for (int x = 0; x < 640; x += 41)
                 {
                     int i = 3 * (640 * y + x);
-                    Assert.Equal(Color.FromArgb(picture[i], picture[i + 1], picture[i + 2]).ToArgb(), drawn.GetPixel(x, y).ToArgb());
+                    Assert.Equal(Color.FromArgb(picture[i], picture[i + 1], picture[i + 2]).ToArgb(), bitmap.GetPixel(x, y).ToArgb());
                 }
             }
+        }
+
+        void AssertShows(byte[] picture)
+        {
+            Assert.Equal(picture, (byte[])Field("returnedFrame"));
+            AssertPixels(picture, OnForm(() => (Bitmap)((Bitmap)Field("bmpToDraw")).Clone()));
+        }
+
+        // Saves the shown image in the format typed into the menu's box, answering the dialogs as a user does.
+        string Save(string format, string name)
+        {
+            string file = Path.Combine(folder, name);
+            OnForm(() => ((ToolStripComboBox)Field("toolStripComboBox1")).Text = format);
+            Click("save");
+            if (format == "PNG")
+            {
+                Press("Unknown File Format", "OK");
+            }
+            Form dialog = Dialog("Save As");
+            OnForm(() => dialog.Controls.OfType<ComboBox>().Single(box => box.GetType() == typeof(ComboBox) && !box.Text.EndsWith(" files ")).Text = file);
+            Press("Save As", "Save");
+            Wait(() => Idle);
+            return file;
         }
 
         [Fact]
@@ -185,6 +222,67 @@ namespace CameraTests
             Start();
             Wait(() => Counts == "0 / 0");
             Assert.False(Idle);
+        }
+
+        [Fact]
+        public void DeleteRemovesTheShownImageAndCancelKeepsIt()
+        {
+            Start(first, second);
+            WaitForImages(2);
+            Click("del");
+            Press("Delete", "Cancel");
+            Wait(() => OnForm(() => ((RichTextBox)Field("cmdOutput")).Text.EndsWith("Delete Cancelled\r\n")));
+            Click("next");
+            Click("del");
+            Press("Delete", "OK");
+            Press("Delete Finished", "OK");
+            WaitForImages(1);
+            AssertShows(first);
+        }
+
+        [Fact]
+        public void DeleteAllEmptiesTheUnit()
+        {
+            Start(first, second);
+            WaitForImages(2);
+            Click("delAll");
+            Press("Delete All", "OK");
+            Press("Delete All Warning", "OK");
+            Press("Delete Finished", "OK");
+            Wait(() => Counts == "0 / 0");
+            Assert.False(Idle);
+        }
+
+        [Fact]
+        public void SaveWritesTheShownImageAsBmpJpgOrRaw()
+        {
+            Start(first, second);
+            WaitForImages(2);
+
+            string bmp = Save("BMP", "shown.bmp");
+            Assert.Equal("BM", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(bmp), 0, 2));
+            AssertPixels(first, new Bitmap(bmp));
+            Assert.Equal(first, File.ReadAllBytes(Save("RAW", "shown.raw")));
+            using (Image jpg = Image.FromFile(Save("JPG", "shown.jpg")))
+            {
+                Assert.Equal(ImageFormat.Jpeg, jpg.RawFormat);
+                Assert.Equal(new Size(640, 480), jpg.Size);
+            }
+            AssertPixels(first, new Bitmap(Save("PNG", "unknown.bmp")));
+        }
+
+        [Fact]
+        public void SaveAllNumbersOnFromTheImagesInTheFolder()
+        {
+            Start(first, second);
+            WaitForImages(2);
+            File.WriteAllBytes(Path.Combine(folder, "IMAGE3.bmp"), new byte[0]);
+            OnForm(() => ((FolderBrowserDialog)Field("folderBrowserDialog")).SelectedPath = folder);
+            Click("saveAll");
+            Press("Browse For Folder", "OK");
+            Wait(() => Idle && File.Exists(Path.Combine(folder, "IMAGE5.bmp")));
+            AssertPixels(first, new Bitmap(Path.Combine(folder, "IMAGE4.bmp")));
+            AssertPixels(second, new Bitmap(Path.Combine(folder, "IMAGE5.bmp")));
         }
     }
 }

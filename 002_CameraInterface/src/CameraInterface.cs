@@ -322,7 +322,7 @@ namespace CameraInterface
             WriteToDebug("Index = " + n.ToString() + "\r\nLength = " + addresses.Length.ToString() + "\r\n"); 
             for (int i = 0; i < addresses.Length; i++)
             {
-                fileNameToSave = filePath + "\\IMAGE" + (n + i).ToString();
+                fileNameToSave = Path.Combine(filePath, "IMAGE" + (n + i).ToString());
                 WriteToDebug("Grabbing " + fileNameToSave + "\r\n");
                 GrabFrame(i, SaveCapturedData);
                 
@@ -345,7 +345,7 @@ namespace CameraInterface
             Bitmap bmp = ConvertToBitmap(returnedFrame);
             if (toolStripComboBox1.Text == "BMP")
             {
-                bmp.Save(fileNameToSave + ".bmp");
+                bmp.Save(fileNameToSave + ".bmp", ImageFormat.Bmp);
             }
             else if (toolStripComboBox1.Text == "JPG")
             {
