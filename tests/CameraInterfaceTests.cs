@@ -284,5 +284,15 @@ namespace CameraTests
             AssertPixels(first, new Bitmap(Path.Combine(folder, "IMAGE4.bmp")));
             AssertPixels(second, new Bitmap(Path.Combine(folder, "IMAGE5.bmp")));
         }
+
+        [Fact]
+        public void SnapshotCapturesTheLivePictureAndShowsIt()
+        {
+            Start(first);
+            WaitForImages(1);
+            OnForm(() => ((ToolStripMenuItem)Field("snapshot")).PerformClick());
+            Wait(() => OnForm(() => Idle && Counts == "2 / 2"));
+            AssertShows(live);
+        }
     }
 }

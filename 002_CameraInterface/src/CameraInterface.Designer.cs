@@ -18,6 +18,7 @@ namespace CameraInterface
             this.components = new System.ComponentModel.Container();
             this.mainMenu = new System.Windows.Forms.MenuStrip();
             this.resetToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.snapshot = new System.Windows.Forms.ToolStripMenuItem();
             this.enableDebug = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripComboBox1 = new System.Windows.Forms.ToolStripComboBox();
             this.serialPort = new System.IO.Ports.SerialPort(this.components);
@@ -60,6 +61,7 @@ namespace CameraInterface
             // 
             this.mainMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.resetToolStripMenuItem,
+            this.snapshot,
             this.enableDebug,
             this.toolStripComboBox1});
             this.mainMenu.Location = new System.Drawing.Point(0, 0);
@@ -75,6 +77,13 @@ namespace CameraInterface
             this.resetToolStripMenuItem.Text = "Reset";
             this.resetToolStripMenuItem.ToolTipText = "Reset image information for when a new stack is plugged in";
             this.resetToolStripMenuItem.Click += new System.EventHandler(this.resetToolStripMenuItem_Click);
+            // 
+            // snapshot
+            // 
+            this.snapshot.Name = "snapshot";
+            this.snapshot.Size = new System.Drawing.Size(68, 23);
+            this.snapshot.Text = "Snapshot";
+            this.snapshot.Click += new System.EventHandler(this.snapshot_Click);
             // 
             // enableDebug
             // 
@@ -410,5 +419,6 @@ namespace CameraInterface
         private System.Windows.Forms.ToolStripComboBox toolStripComboBox1;
         private System.Windows.Forms.ToolStripDropDown toolStripDropDown1;
         private System.Windows.Forms.ToolStripMenuItem resetToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem snapshot;
     }
 }
