@@ -48,7 +48,7 @@ namespace CameraTests
             return control;
         }
 
-        void Start(params byte[][] stored)
+        void StartUnit(params byte[][] stored)
         {
             Environment.SetEnvironmentVariable("CAMERA_UNIT_MEMORY", Path.Combine(folder, "unit.mem"));
             string[] files = new[] { live }.Concat(stored).Select((picture, i) =>
@@ -59,7 +59,17 @@ namespace CameraTests
             }).ToArray();
             unit = Process.Start(new ProcessStartInfo(Path.Combine(stubs, "camera-unit.sh"), string.Join(" ", files)) { UseShellExecute = false });
             Wait(() => File.Exists("/dev/ttyACM0"));
+        }
 
+        void StopUnit()
+        {
+            Process.Start("kill", unit.Id.ToString()).WaitForExit();
+            Wait(() => !File.Exists("/dev/ttyACM0"));
+        }
+
+        void Start(params byte[][] stored)
+        {
+            StartUnit(stored);
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
             ui.Invoke((Action)(() =>
             {
@@ -78,8 +88,7 @@ namespace CameraTests
             }
             if (unit != null)
             {
-                Process.Start("kill", unit.Id.ToString()).WaitForExit();
-                Wait(() => !File.Exists("/dev/ttyACM0"));
+                StopUnit();
             }
         }
 
@@ -186,6 +195,18 @@ namespace CameraTests
             WaitForImages(2);
             Assert.EndsWith(" - /dev/ttyACM0", OnForm(() => form.Text));
             AssertShows(first);
+        }
+
+        [Fact]
+        public void AUnitThatGoesIsNotDetectedAndReconnectsWhenBack()
+        {
+            Start(first, second);
+            WaitForImages(2);
+            StopUnit();
+            Wait(() => OnForm(() => form.Text.EndsWith(" - Not Detected") && !Idle));
+            StartUnit(second);
+            WaitForImages(1);
+            AssertShows(second);
         }
 
         [Fact]
