@@ -67,6 +67,17 @@ namespace CameraTests
             Wait(() => !File.Exists("/dev/ttyACM0"));
         }
 
+        void Signal(string signal)
+        {
+            Process.Start("kill", "-" + signal + " " + unit.Id).WaitForExit();
+        }
+
+        // The unit's USB bulk link is there while its memory file is.
+        void CutUsbLink()
+        {
+            File.Move(Path.Combine(folder, "unit.mem"), Path.Combine(folder, "unit.gone"));
+        }
+
         void Start(params byte[][] stored)
         {
             StartUnit(stored);
@@ -144,7 +155,7 @@ namespace CameraTests
         void Press(string caption, string button)
         {
             Form dialog = Dialog(caption);
-            OnForm(() => dialog.Controls.OfType<Button>().Single(b => b.Text == button).PerformClick());
+            form.BeginInvoke((Action)(() => dialog.Controls.OfType<Button>().Single(b => b.Text == button).PerformClick()));
         }
 
         void WaitForImages(int count)
@@ -171,11 +182,18 @@ namespace CameraTests
             AssertPixels(picture, OnForm(() => (Bitmap)((Bitmap)Field("bmpToDraw")).Clone()));
         }
 
+        string DebugText
+        {
+            get { return OnForm(() => ((RichTextBox)Field("cmdOutput")).Text); }
+        }
+
         // Saves the shown image in the format typed into the menu's box, answering the dialogs as a user does.
-        string Save(string format, string name)
+        string Save(string format, string name, bool fails = false)
         {
             string file = Path.Combine(folder, name);
-            OnForm(() => ((ToolStripComboBox)Field("toolStripComboBox1")).Text = format);
+            // Put in the box's text as a user types it: set as Text, the box would take the list's item of any letter case.
+            OnForm(() => ((ToolStripComboBox)Field("toolStripComboBox1")).SelectAll());
+            OnForm(() => ((ToolStripComboBox)Field("toolStripComboBox1")).SelectedText = format);
             Click("save");
             if (format == "PNG")
             {
@@ -184,6 +202,10 @@ namespace CameraTests
             Form dialog = Dialog("Save As");
             OnForm(() => dialog.Controls.OfType<ComboBox>().Single(box => box.GetType() == typeof(ComboBox) && !box.Text.EndsWith(" files ")).Text = file);
             Press("Save As", "Save");
+            if (fails)
+            {
+                Press("", "OK");
+            }
             Wait(() => Idle);
             return file;
         }
@@ -194,6 +216,18 @@ namespace CameraTests
             Start(first, second);
             WaitForImages(2);
             Assert.EndsWith(" - /dev/ttyACM0", OnForm(() => form.Text));
+            AssertShows(first);
+        }
+
+        [Fact]
+        public void AUnitThatAnswersVersionInfoLateStillListsItsImages()
+        {
+            Start(first, second);
+            Wait(() => DebugText.Contains("Overlays auto"));
+            Signal("STOP");
+            Wait(() => DebugText.Contains("-------- version info") && !OnForm(() => ((BackgroundWorker)Field("serialPortComs")).IsBusy));
+            Signal("CONT");
+            WaitForImages(2);
             AssertShows(first);
         }
 
@@ -223,6 +257,11 @@ namespace CameraTests
             Click("prev");
             Assert.Equal("2 / 2", Counts);
             AssertShows(second);
+            CutUsbLink();
+            Click("next");
+            Press("", "OK");
+            Wait(() => Idle);
+            AssertShows(new byte[640 * 480 * 3]);
         }
 
         [Fact]
@@ -252,7 +291,7 @@ namespace CameraTests
             WaitForImages(2);
             Click("del");
             Press("Delete", "Cancel");
-            Wait(() => OnForm(() => ((RichTextBox)Field("cmdOutput")).Text.EndsWith("Delete Cancelled\r\n")));
+            Wait(() => DebugText.EndsWith("Delete Cancelled\r\n"));
             Click("next");
             Click("del");
             Press("Delete", "OK");
@@ -290,6 +329,13 @@ namespace CameraTests
                 Assert.Equal(new Size(640, 480), jpg.Size);
             }
             AssertPixels(first, new Bitmap(Save("PNG", "unknown.bmp")));
+            using (Image jpg = Image.FromFile(Save("jpg", "lower.jpg")))
+            {
+                Assert.Equal(ImageFormat.Jpeg, jpg.RawFormat);
+            }
+            Save("RAW", "/proc/unwritable.raw", true);
+            CutUsbLink();
+            Assert.False(File.Exists(Save("RAW", "failed.raw", true)));
         }
 
         [Fact]
@@ -304,6 +350,13 @@ namespace CameraTests
             Wait(() => Idle && File.Exists(Path.Combine(folder, "IMAGE5.bmp")));
             AssertPixels(first, new Bitmap(Path.Combine(folder, "IMAGE4.bmp")));
             AssertPixels(second, new Bitmap(Path.Combine(folder, "IMAGE5.bmp")));
+            OnForm(() => ((ToolStripComboBox)Field("toolStripComboBox1")).Text = "RAW");
+            File.WriteAllBytes(Path.Combine(folder, "IMAGE8.raw"), new byte[0]);
+            Click("saveAll");
+            Press("Browse For Folder", "OK");
+            Wait(() => Idle && File.Exists(Path.Combine(folder, "IMAGE10.raw")));
+            Assert.Equal(first, File.ReadAllBytes(Path.Combine(folder, "IMAGE9.raw")));
+            Assert.Equal(second, File.ReadAllBytes(Path.Combine(folder, "IMAGE10.raw")));
         }
 
         [Fact]

@@ -118,7 +118,7 @@ namespace CameraInterface
             serialPortComs.RunWorkerCompleted -= TecStable_Handler;
             string str = (string)e.Result;
             string[] strs = str.Split('\r');
-            if (strs[1] == "\nTX19Tec stability = 1")
+            if (strs.Length > 1 && strs[1] == "\nTX19Tec stability = 1")
             {
                 stable = true;
             }
@@ -311,7 +311,8 @@ namespace CameraInterface
             string filePath = (string)e.Argument;
             WriteToDebug("Worker = " + filePath + "\r\n");
             int n = 0;
-            string[] existingImages = Directory.GetFiles(filePath, "IMAGE*.bmp");
+            string format = toolStripComboBox1.Text.ToUpper();
+            string[] existingImages = Directory.GetFiles(filePath, "IMAGE*." + (format == "BMP" || format == "JPG" ? format.ToLower() : "raw"));
             if (existingImages.Length > 0)
             {
                 existingImages = existingImages.OrderBy(str => str.Length).ThenBy(str => str).ToArray();
@@ -342,23 +343,33 @@ namespace CameraInterface
         {
             rawDataCapture.RunWorkerCompleted -= SaveCapturedData;
 
-            Bitmap bmp = ConvertToBitmap(returnedFrame);
-            if (toolStripComboBox1.Text == "BMP")
+            if (e.Error == null)
             {
-                bmp.Save(fileNameToSave + ".bmp", ImageFormat.Bmp);
-            }
-            else if (toolStripComboBox1.Text == "JPG")
-            {
-                bmp.Save(fileNameToSave + ".jpg", ImageFormat.Jpeg);
+                try
+                {
+                    Bitmap bmp = ConvertToBitmap(returnedFrame);
+                    if (toolStripComboBox1.Text.ToUpper() == "BMP")
+                    {
+                        bmp.Save(fileNameToSave + ".bmp", ImageFormat.Bmp);
+                    }
+                    else if (toolStripComboBox1.Text.ToUpper() == "JPG")
+                    {
+                        bmp.Save(fileNameToSave + ".jpg", ImageFormat.Jpeg);
 
+                    }
+                    else
+                    {
+                        FileStream fsDst = new FileStream(fileNameToSave + ".raw", FileMode.Create);
+                        fsDst.Write(returnedFrame, 0, returnedFrame.Length);
+                        fsDst.Close();
+                    }
+                    WriteToDebug("Bmp Saved = " + fileNameToSave + ".bmp\r\n");
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("Error saving\r\n" + ex.Message);
+                }
             }
-            else
-            {
-                FileStream fsDst = new FileStream(fileNameToSave + ".raw", FileMode.Create);
-                fsDst.Write(returnedFrame, 0, returnedFrame.Length);
-                fsDst.Close();
-            }
-            WriteToDebug("Bmp Saved = " + fileNameToSave + ".bmp\r\n");
             completed.Release();
         }
 
@@ -552,6 +563,7 @@ namespace CameraInterface
 
             try
             {
+                File.Delete(grabFile);
                 Process grabFrame = new Process();
                 grabFrame.StartInfo.FileName = grabExe;
                 grabFrame.StartInfo.Arguments = addresses[index].ToString() + " \"" + grabFile + "\" 4";
@@ -578,10 +590,16 @@ namespace CameraInterface
             try
             {
                 returnedFrame = File.ReadAllBytes(grabFile);
+                if (returnedFrame.Length != 640 * 480 * 3)
+                {
+                    throw new IOException("Short frame: " + returnedFrame.Length + " bytes");
+                }
             }
             catch (Exception ex)
             {
                 MessageBox.Show("Error grabbing data\r\n" + ex.Message);
+                returnedFrame = new byte[640 * 480 * 3];
+                throw;
             }
         }
         #endregion
