@@ -63,7 +63,7 @@ namespace CameraTests
 
         void StopUnit()
         {
-            Process.Start("kill", unit.Id.ToString()).WaitForExit();
+            Signal("TERM");
             Wait(() => !File.Exists("/dev/ttyACM0"));
         }
 
