@@ -10,21 +10,17 @@ namespace GrabSingleFrame
         static void Main(string[] args)
         {
             /** Main variables */
-            uint packetNum;
+            uint address;
             string tmpRawFile;
-            byte[] mDwPacket = new byte[230400 * 4];
-            byte[] mPktData = new byte[690560];
-            uint fpga2PC_info = 26560;
-            uint UL_img_type, UL_mode;
             int retry_count;
 
-            UInt32 bwdonNum;
+            UInt32 deviceId;
             /** device id */
             BulkBackend sdkDisp;
 
             try {
                 /** Read arguments */
-                packetNum = System.Convert.ToUInt32(args[0]);
+                address = System.Convert.ToUInt32(args[0]);
                 tmpRawFile = args[1];
             }
             catch (System.Exception e) {
@@ -45,17 +41,17 @@ namespace GrabSingleFrame
             try {
                 /* Connect */
                 var list = sdkDisp.GetDevList();
-                bwdonNum = System.Convert.ToUInt32(list[0], 16);
-                sdkDisp.ConnectToDev(bwdonNum);
+                deviceId = System.Convert.ToUInt32(list[0], 16);
+                sdkDisp.ConnectToDev(deviceId);
 
-                sdkDisp.ReadFromDevice(bwdonNum,
+                sdkDisp.ReadFromDevice(deviceId,
                     BulkBackend.subsystem_t.FPGA_SUB,
                     BulkBackend.extraConfig_t.NORMAL,
-                    packetNum,
+                    address,
                     921600,
                     tmpRawFile);
 
-                sdkDisp.DisconnectFromDev(bwdonNum);
+                sdkDisp.DisconnectFromDev(deviceId);
             }
             catch (System.UnauthorizedAccessException ex) {
                 MessageBox.Show("File Access Error\nCheck tempFile.raw\n" + ex.Message);

@@ -33,7 +33,7 @@ namespace USBBulk
             connected = id;
         }
 
-        public void ReadFromDevice(uint id, subsystem_t subsystem, extraConfig_t config, uint packetNum, int length, string file)
+        public void ReadFromDevice(uint id, subsystem_t subsystem, extraConfig_t config, uint address, int length, string file)
         {
             if (connected != id)
             {
@@ -42,11 +42,11 @@ namespace USBBulk
             byte[] data = new byte[length];
             using (FileStream memory = File.OpenRead(MemoryFile))
             {
-                if (packetNum + (long)length > memory.Length)
+                if (address + (long)length > memory.Length)
                 {
-                    throw new IOException("Address " + packetNum + " is past the end of the unit's memory");
+                    throw new IOException("Address " + address + " is past the end of the unit's memory");
                 }
-                memory.Position = packetNum;
+                memory.Position = address;
                 int read = 0;
                 while (read < length)
                 {
