@@ -653,7 +653,7 @@ namespace CameraInterface
                 {
                     for (int x = 0; x < xDim; x++)
                     {
-                        frame[y, x] = (ushort)((((ushort)(((buffer[count + 1] << 8) | buffer[count + 0])))&0xFFF0) >> 4);
+                        frame[y, x] = (ushort)((((buffer[count + 1] << 8) | buffer[count + 0]) & 0xFFF0) >> 4);
                         count = count + 2;
                     }
                 }
@@ -671,7 +671,7 @@ namespace CameraInterface
                 {
                     for (int x = 0; x < xDim; x++)
                     {
-                        frame[y, x] = (ushort)((ushort)(((buffer[count + 1] << 8) | buffer[count + 0])));
+                        frame[y, x] = (ushort)((buffer[count + 1] << 8) | buffer[count + 0]);
                         count = count + 2;
                     }
                 }
@@ -682,12 +682,6 @@ namespace CameraInterface
         void AutoHist(ushort[,] frame, out ushort min, out ushort max)
         {
             ulong avg = 0;
-            int w = frame.GetLength(1);
-            int h = frame.GetLength(0);
-            Bitmap bmp = new Bitmap(w, h, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
-            System.Drawing.Imaging.BitmapData bmpdata =
-                bmp.LockBits(new Rectangle(0, 0, w, h),
-                System.Drawing.Imaging.ImageLockMode.ReadOnly, bmp.PixelFormat);
 
             min = 65535;
             max = 0;
@@ -729,7 +723,7 @@ namespace CameraInterface
                     
                     cVal -= min;
 
-                    temp = (float)(cVal * (65535f / (max - min)) / 255f);
+                    temp = cVal * (65535f / (max - min)) / 255f;
 
                     if (temp < 0)
                         temp = 0;
