@@ -49,12 +49,12 @@ namespace CameraInterface
             this.sendCmd = new System.Windows.Forms.Button();
             this.dispPanel = new System.Windows.Forms.Panel();
             this.startupHelper = new System.ComponentModel.BackgroundWorker();
-            this.logBox = new System.Windows.Forms.PictureBox();
+            this.logoBox = new System.Windows.Forms.PictureBox();
             this.toolStripDropDown1 = new System.Windows.Forms.ToolStripDropDown();
             this.mainMenu.SuspendLayout();
             this.imageOptions.SuspendLayout();
             this.debugConsole.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.logBox)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.logoBox)).BeginInit();
             this.SuspendLayout();
             // 
             // mainMenu
@@ -340,14 +340,14 @@ namespace CameraInterface
             this.startupHelper.ProgressChanged += new System.ComponentModel.ProgressChangedEventHandler(this.startupHelper_ProgressChanged);
             this.startupHelper.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.startupHelper_RunWorkerCompleted);
             // 
-            // logBox
+            // logoBox
             // 
-            this.logBox.Location = new System.Drawing.Point(10, 266);
-            this.logBox.Name = "logBox";
-            this.logBox.Size = new System.Drawing.Size(219, 235);
-            this.logBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-            this.logBox.TabIndex = 35;
-            this.logBox.TabStop = false;
+            this.logoBox.Location = new System.Drawing.Point(10, 266);
+            this.logoBox.Name = "logoBox";
+            this.logoBox.Size = new System.Drawing.Size(219, 235);
+            this.logoBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
+            this.logoBox.TabIndex = 35;
+            this.logoBox.TabStop = false;
             // 
             // toolStripDropDown1
             // 
@@ -360,7 +360,7 @@ namespace CameraInterface
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(877, 702);
-            this.Controls.Add(this.logBox);
+            this.Controls.Add(this.logoBox);
             this.Controls.Add(this.dispPanel);
             this.Controls.Add(this.debugConsole);
             this.Controls.Add(this.mainMenu);
@@ -380,7 +380,7 @@ namespace CameraInterface
             this.imageOptions.ResumeLayout(false);
             this.debugConsole.ResumeLayout(false);
             this.debugConsole.PerformLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.logBox)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.logoBox)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
         }
@@ -415,7 +415,7 @@ namespace CameraInterface
         private System.Windows.Forms.Panel dispPanel;
         private System.Windows.Forms.Button clearDebug;
         private System.ComponentModel.BackgroundWorker startupHelper;
-        private System.Windows.Forms.PictureBox logBox;
+        private System.Windows.Forms.PictureBox logoBox;
         private System.Windows.Forms.ToolStripComboBox toolStripComboBox1;
         private System.Windows.Forms.ToolStripDropDown toolStripDropDown1;
         private System.Windows.Forms.ToolStripMenuItem resetToolStripMenuItem;

@@ -47,7 +47,7 @@ namespace CameraInterface
                 {
                     if (Path.GetFileNameWithoutExtension(files[i]) == "tag")
                     {
-                        logBox.ImageLocation = files[i];
+                        logoBox.ImageLocation = files[i];
                         break;
                     }
                 }
